@@ -143,6 +143,7 @@ namespace CM_HIKVision
             if (m_ListPar[Class_ParIndex].m_Open && m_ListPar[Class_ParIndex].m_Using)
             {
                 string strConfigFile = m_FileName + @"\CM_HIKVisionGray\CCD" + Class_ParIndex.ToString() + ".config";
+                Class_Tool.Instance.listCamera[m_ListPar[Class_ParIndex].m_hCamera].Camera.MV_CC_FeatureLoad_NET(strConfigFile);
             }
         }
 
@@ -153,6 +154,7 @@ namespace CM_HIKVision
                 // The directory is created only for a camera that is both enabled and open.
                 if (System.IO.Directory.Exists(m_FileName + @"\CM_HIKVisionGray") == false) System.IO.Directory.CreateDirectory(m_FileName + @"\CM_HIKVisionGray");
                 string strConfigFile = m_FileName + @"\CM_HIKVisionGray\CCD" + Class_ParIndex.ToString() + ".config";
+                Class_Tool.Instance.listCamera[m_ListPar[Class_ParIndex].m_hCamera].Camera.MV_CC_FeatureSave_NET(strConfigFile);
             }
         }
 

@@ -34,6 +34,7 @@ namespace CM_HIKVision
             public MyCamera.cbOutputExdelegate cbImage;
             public ManualResetEvent GetMatManualResetEvent;
             public Mat mat;
+            public MyCamera.MV_CC_DEVICE_INFO DeviceInfo;
         }
         private static Class_Tool _instance = null;
         public static Class_Tool Instance
@@ -45,7 +46,7 @@ namespace CM_HIKVision
                 return Class_Tool._instance;
             }
         }
-        CAMERA[] listCamera;
+        internal CAMERA[] listCamera;
         MyCamera.MV_CC_DEVICE_INFO_LIST m_pDeviceList;
 
         List<Image<Gray, byte>> m_listOutImg=new List<Image<Gray, byte>> ();
@@ -190,6 +191,7 @@ namespace CM_HIKVision
                     // native SDK holds it for callbacks.
                     listCamera[CCDIndex].cbImage = new MyCamera.cbOutputExdelegate(ImageCallBack);
                     listCamera[CCDIndex].GetMatManualResetEvent = new ManualResetEvent(false);
+                    listCamera[CCDIndex].DeviceInfo = deveice;
                     Class_Par.m_ListPar[CCDIndex].m_Using = true;
                     Class_Note.Instance.ShowNote("初始化相机");
                     int nRet = listCamera[CCDIndex].Camera.MV_CC_CreateDevice_NET(ref deveice);
@@ -425,9 +427,8 @@ namespace CM_HIKVision
                         listCamera[i].Camera.MV_CC_CloseDevice_NET();
 
                         listCamera[i].Camera.MV_CC_DestroyDevice_NET();
-                        // The mat of a camera with no frame yet is null. The resulting exception
-                        // ends the loop inside the silent catch, so later cameras stay open.
-                        listCamera[i].mat.Dispose();
+                        // The mat of a camera with no frame yet is null.
+                        listCamera[i].mat?.Dispose();
                     }
                 }
                 Class_Note.Instance.ShowNote("CM_HIKVisionGray:关闭相机");
@@ -724,9 +725,9 @@ namespace CM_HIKVision
         public bool SetAcquisitionMode(int Index)
         {
 
-            // Device info is read again from the enumeration list at Index, so Index must also be
-            // a valid position in that list.
-            MyCamera.MV_CC_DEVICE_INFO device = (MyCamera.MV_CC_DEVICE_INFO)Marshal.PtrToStructure(m_pDeviceList.pDeviceInfo[Index], typeof(MyCamera.MV_CC_DEVICE_INFO));
+            // The device info is the one that OpenCCD opened into this slot; in serial-number mode
+            // the slot index is not the camera's position in the enumeration list.
+            MyCamera.MV_CC_DEVICE_INFO device = listCamera[Index].DeviceInfo;
             MyCamera.MV_GIGE_DEVICE_INFO device1 = (MyCamera.MV_GIGE_DEVICE_INFO)MyCamera.ByteToStruct(device.SpecialInfo.stGigEInfo, typeof(MyCamera.MV_GIGE_DEVICE_INFO));
 
             // The manufacturer is matched case-insensitively by substring. Any other maker keeps
