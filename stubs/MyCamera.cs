@@ -193,15 +193,15 @@ namespace MvCamCtrl.NET
             return m_Nodes == null ? MV_SIM_E_CLOSED : 1500;
         }
 
-        public int MV_CC_SetIntValue_NET(string strKey, uint nValue) { return SetNode(strKey, nValue); }
-        public int MV_CC_SetEnumValue_NET(string strKey, uint nValue) { return SetNode(strKey, nValue); }
-        public int MV_CC_SetFloatValue_NET(string strKey, float fValue) { return SetNode(strKey, fValue); }
-        public int MV_CC_SetBoolValue_NET(string strKey, bool bValue) { return SetNode(strKey, bValue); }
+        public int MV_CC_SetIntValue_NET(string strKey, uint nValue) { return AccessNode(strKey, ref nValue, true); }
+        public int MV_CC_SetEnumValue_NET(string strKey, uint nValue) { return AccessNode(strKey, ref nValue, true); }
+        public int MV_CC_SetFloatValue_NET(string strKey, float fValue) { return AccessNode(strKey, ref fValue, true); }
+        public int MV_CC_SetBoolValue_NET(string strKey, bool bValue) { return AccessNode(strKey, ref bValue, true); }
 
-        public int MV_CC_GetIntValue_NET(string strKey, ref MVCC_INTVALUE pstValue) { return GetNode(strKey, ref pstValue.nCurValue); }
-        public int MV_CC_GetEnumValue_NET(string strKey, ref MVCC_ENUMVALUE pstValue) { return GetNode(strKey, ref pstValue.nCurValue); }
-        public int MV_CC_GetFloatValue_NET(string strKey, ref MVCC_FLOATVALUE pstValue) { return GetNode(strKey, ref pstValue.fCurValue); }
-        public int MV_CC_GetBoolValue_NET(string strKey, ref bool pbValue) { return GetNode(strKey, ref pbValue); }
+        public int MV_CC_GetIntValue_NET(string strKey, ref MVCC_INTVALUE pstValue) { return AccessNode(strKey, ref pstValue.nCurValue, false); }
+        public int MV_CC_GetEnumValue_NET(string strKey, ref MVCC_ENUMVALUE pstValue) { return AccessNode(strKey, ref pstValue.nCurValue, false); }
+        public int MV_CC_GetFloatValue_NET(string strKey, ref MVCC_FLOATVALUE pstValue) { return AccessNode(strKey, ref pstValue.fCurValue, false); }
+        public int MV_CC_GetBoolValue_NET(string strKey, ref bool pbValue) { return AccessNode(strKey, ref pbValue, false); }
 
         public int MV_CC_SetCommandValue_NET(string strKey)
         {
@@ -323,7 +323,8 @@ namespace MvCamCtrl.NET
             return MV_OK;
         }
 
-        private int SetNode<T>(string strKey, T value)
+        /// <summary>Reads or writes the value node strKey, which must hold a T.</summary>
+        private int AccessNode<T>(string strKey, ref T value, bool write)
         {
             if (m_Nodes == null)
                 return MV_SIM_E_CLOSED;
@@ -333,22 +334,10 @@ namespace MvCamCtrl.NET
                     return MV_SIM_E_NODE;
                 if (!(m_Nodes[strKey] is T))
                     return MV_SIM_E_TYPE;
-                m_Nodes[strKey] = value;
-            }
-            return MV_OK;
-        }
-
-        private int GetNode<T>(string strKey, ref T value)
-        {
-            if (m_Nodes == null)
-                return MV_SIM_E_CLOSED;
-            lock (m_Nodes)
-            {
-                if (!m_Nodes.ContainsKey(strKey))
-                    return MV_SIM_E_NODE;
-                if (!(m_Nodes[strKey] is T))
-                    return MV_SIM_E_TYPE;
-                value = (T)m_Nodes[strKey];
+                if (write)
+                    m_Nodes[strKey] = value;
+                else
+                    value = (T)m_Nodes[strKey];
             }
             return MV_OK;
         }
@@ -373,6 +362,9 @@ namespace MvCamCtrl.NET
         /// </summary>
         private void SendFrame()
         {
+            cbOutputExdelegate callback = m_Callback;
+            if (callback == null)
+                return;
             byte[] frame = new byte[FrameWidth * FrameHeight];
             lock (m_Nodes)
             {
@@ -387,9 +379,6 @@ namespace MvCamCtrl.NET
                 m_FrameCount++;
             }
             MV_FRAME_OUT_INFO_EX info = new MV_FRAME_OUT_INFO_EX { nWidth = FrameWidth, nHeight = FrameHeight };
-            cbOutputExdelegate callback = m_Callback;
-            if (callback == null)
-                return;
             GCHandle pin = GCHandle.Alloc(frame, GCHandleType.Pinned);
             try
             {
