@@ -297,6 +297,7 @@ namespace CM_HIKVision
             }
             catch (Exception ex)
             {
+                m_ErrMessage = "OpenCCD" + ex.ToString();
                 return false;
             }
 
@@ -307,9 +308,10 @@ namespace CM_HIKVision
             // listCamera slot and parameter entry that OpenCCD filled.
             int Index = (Int32)pUser;
             // The frame is read as 8-bit gray with stride equal to width, one byte per pixel. A
-            // 1280 x 1024 frame gives 1280 bytes per row and 1,310,720 bytes in all. Each callback
+            // 1280 x 1024 frame gives 1280 bytes per row and 1,310,720 bytes in all. The pixels are
+            // copied out of the driver's buffer, which the next frame reuses, and each callback
             // replaces the previous mat of this camera.
-            listCamera[Index].mat = new Image<Gray, byte>((int)pFrameInfo.nWidth, (int)pFrameInfo.nHeight, (int)pFrameInfo.nWidth, (IntPtr)pData).Mat;
+            listCamera[Index].mat = new Image<Gray, byte>((int)pFrameInfo.nWidth, (int)pFrameInfo.nHeight, (int)pFrameInfo.nWidth, (IntPtr)pData).Mat.Clone();
             //如果需要采集处理图片
             if (Class_Par.m_ListPar[Index].mV_CAM_TRIGGER_MODE == MyCamera.MV_CAM_TRIGGER_MODE.MV_TRIGGER_MODE_ON)
             {
@@ -399,6 +401,7 @@ namespace CM_HIKVision
                     // set returned.
                     Instance.SetGrabbing(index, false);
                     int nRet = listCamera[index].Camera.MV_CC_SetFloatValue_NET("ExposureTime", fValue);                 
+                    if (MyCamera.MV_OK != nRet) m_ErrMessage = "ExposureTime!" + nRet.ToString();
                     Instance.SetGrabbing(index, true);
                 }
             }
@@ -416,9 +419,9 @@ namespace CM_HIKVision
         {
             try
             {
-                // The loop covers the first CCDCount parameter entries and closes only those
-                // marked m_Using.
-                for (int i = 0; i < Class_Par.CCDCount; i++)
+                // The loop covers every parameter entry and closes only those marked m_Using; in
+                // serial mode a matched camera can sit at any entry, not only below CCDCount.
+                for (int i = 0; i < Class_Par.m_ListPar.Count; i++)
                 {
                     if (Class_Par.m_ListPar[i].m_Using)
                     {
@@ -768,13 +771,13 @@ namespace CM_HIKVision
                 // m_hCamera maps the parameter entry to the camera slot, and that slot index is
                 // used for all the device calls below.
                 int index = Class_Par.m_ListPar[CCDIndex].m_hCamera;
-                // Grabbing is stopped before trigger settings change. The restart happens only at
-                // the end of the success path.
+                // Grabbing is stopped before trigger settings change, and restarted on every path,
+                // so a rejected setting leaves the camera grabbing.
                 SetGrabbing(index, false);
                 if (!OpenOrClose)
                 {
                     if (!Instance.SetTiggerMode((int)index, MyCamera.MV_CAM_TRIGGER_MODE.MV_TRIGGER_MODE_OFF))
-                        return false;
+                    { SetGrabbing(index, true); return false; }
                     // The cached mode is updated only after the camera accepts it, because
                     // ImageCallBack and GetMat branch on this cached value.
                     Class_Par.m_ListPar[index].mV_CAM_TRIGGER_MODE = MyCamera.MV_CAM_TRIGGER_MODE.MV_TRIGGER_MODE_OFF;
@@ -782,15 +785,15 @@ namespace CM_HIKVision
                 else
                 {
                     if (!Instance.SetTiggerMode((int)index, MyCamera.MV_CAM_TRIGGER_MODE.MV_TRIGGER_MODE_ON))
-                        return false;
+                    { SetGrabbing(index, true); return false; }
                     //触发开关 默认为上升沿触发  0为上升沿 1为下降沿 其他的都为无效值
                     uint TriggerActivation = (uint)(HighLevelOrLowLevel == true ? MyCamera.MV_CAM_TRIGGER_ACTIVATION.MV_TRIGGER_ACTIVATION_RISING_EDGE : MyCamera.MV_CAM_TRIGGER_ACTIVATION.MV_TRIGGER_ACTIVATION_FALLING_EDGE);
                     if (!Instance.SetTriggerActivation((int)index, TriggerActivation))
-                        return false;
+                    { SetGrabbing(index, true); return false; }
                     Class_Par.m_ListPar[index].mV_CAM_TRIGGER_MODE = MyCamera.MV_CAM_TRIGGER_MODE.MV_TRIGGER_MODE_ON;
                 }
                 if (!Instance.SetAcquisitionMode((int)index))
-                    return false;
+                { SetGrabbing(index, true); return false; }
                 // The mode is stored on the parameter entry CCDIndex and saved, so the next
                 // InitCCD opens with these settings.
                 Class_Par.m_ListPar[CCDIndex].m_CCDMode = CCDMode;

@@ -1,6 +1,6 @@
 // Stand-in for the Emgu.CV image library, which no registry here serves for net48 on this
 // machine. It holds only what CM_HIKVision and its example use: 8-bit gray images wrapped
-// over a frame buffer and copied into a Mat.
+// over a frame buffer, and Mats that view that buffer or own a copy of it.
 using System;
 using System.Runtime.InteropServices;
 
@@ -14,16 +14,29 @@ namespace Emgu.CV.Structure
 
 namespace Emgu.CV
 {
-    /// <summary>An owned 8-bit, one-channel image buffer.</summary>
+    /// <summary>
+    /// An 8-bit, one-channel image: either its own pixels, or a view of memory that it does not
+    /// own and that changes when that memory does.
+    /// </summary>
     public class Mat : IDisposable
     {
         private byte[] m_Data;
+        private IntPtr m_DataPointer;
+        private readonly int m_Step;
 
-        public Mat(int width, int height, byte[] data)
+        private Mat(int width, int height, byte[] data)
         {
             Width = width;
             Height = height;
             m_Data = data;
+        }
+
+        internal Mat(int width, int height, int step, IntPtr dataPointer)
+        {
+            Width = width;
+            Height = height;
+            m_Step = step;
+            m_DataPointer = dataPointer;
         }
 
         public int Width { get; private set; }
@@ -32,14 +45,26 @@ namespace Emgu.CV
         /// <summary>The pixels, row after row, with no padding.</summary>
         public byte[] GetRawData()
         {
-            if (m_Data == null)
+            if (m_Data != null)
+                return (byte[])m_Data.Clone();
+            if (m_DataPointer == IntPtr.Zero)
                 throw new ObjectDisposedException("Mat");
-            return (byte[])m_Data.Clone();
+            byte[] data = new byte[Width * Height];
+            for (int y = 0; y < Height; y++)
+                Marshal.Copy(m_DataPointer + y * m_Step, data, y * Width, Width);
+            return data;
+        }
+
+        /// <summary>A copy that owns its pixels.</summary>
+        public Mat Clone()
+        {
+            return new Mat(Width, Height, GetRawData());
         }
 
         public void Dispose()
         {
             m_Data = null;
+            m_DataPointer = IntPtr.Zero;
         }
     }
 
@@ -57,16 +82,10 @@ namespace Emgu.CV
             m_Scan0 = scan0;
         }
 
-        /// <summary>A copy of the pixels, so the Mat outlives the memory that it was read from.</summary>
+        /// <summary>A Mat over the same memory; no pixel is copied.</summary>
         public Mat Mat
         {
-            get
-            {
-                byte[] data = new byte[m_Width * m_Height];
-                for (int y = 0; y < m_Height; y++)
-                    Marshal.Copy(m_Scan0 + y * m_Stride, data, y * m_Width, m_Width);
-                return new Mat(m_Width, m_Height, data);
-            }
+            get { return new Mat(m_Width, m_Height, m_Stride, m_Scan0); }
         }
     }
 }

@@ -88,6 +88,7 @@ namespace MvCamCtrl.NET
         private volatile bool m_Grabbing, m_Acquiring;
         private Thread m_GrabThread;
         private int m_FrameCount;
+        private IntPtr m_FrameBuffer;
 
         /// <summary>Lists the simulated GigE cameras, each device info in unmanaged memory.</summary>
         public static int MV_CC_EnumDevices_NET(uint nTLayerType, ref MV_CC_DEVICE_INFO_LIST stDevList)
@@ -183,6 +184,7 @@ namespace MvCamCtrl.NET
                     { "AcquisitionStart", null }, { "AcquisitionStop", null },
                 };
                 m_Acquiring = true;
+                m_FrameBuffer = Marshal.AllocHGlobal(FrameWidth * FrameHeight);
                 s_OpenCameras.Add(this);
                 return MV_OK;
             }
@@ -267,6 +269,8 @@ namespace MvCamCtrl.NET
             lock (s_OpenCameras)
                 s_OpenCameras.Remove(this);
             m_Nodes = null;
+            Marshal.FreeHGlobal(m_FrameBuffer);
+            m_FrameBuffer = IntPtr.Zero;
             return MV_OK;
         }
 
@@ -358,7 +362,8 @@ namespace MvCamCtrl.NET
         /// <summary>
         /// Renders a gray ramp that moves with the frame counter and grows brighter with
         /// ExposureTime (10000 us gives the plain ramp), mirrored as ReverseX and ReverseY say,
-        /// and hands it to the registered callback.
+        /// and hands it to the registered callback in the camera's one frame buffer, which the
+        /// next frame overwrites and CloseDevice frees.
         /// </summary>
         private void SendFrame()
         {
@@ -379,15 +384,8 @@ namespace MvCamCtrl.NET
                 m_FrameCount++;
             }
             MV_FRAME_OUT_INFO_EX info = new MV_FRAME_OUT_INFO_EX { nWidth = FrameWidth, nHeight = FrameHeight };
-            GCHandle pin = GCHandle.Alloc(frame, GCHandleType.Pinned);
-            try
-            {
-                callback(pin.AddrOfPinnedObject(), ref info, m_User);
-            }
-            finally
-            {
-                pin.Free();
-            }
+            Marshal.Copy(frame, 0, m_FrameBuffer, frame.Length);
+            callback(m_FrameBuffer, ref info, m_User);
         }
     }
 }

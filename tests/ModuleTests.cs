@@ -92,15 +92,17 @@ namespace Tests
         }
 
         [Fact]
-        public void GetMat_FreeRun_ReturnsNextFrame_AndNullWithNoteWhenGrabbingStopped()
+        public void GetMat_FreeRun_ReturnsNextFrame_KeepsTheLastOne_AndNullWithNoteWhenGrabbingStopped()
         {
             Assert.True(Tool.InitCCD());
 
             Mat first = Tool.GetMat(0);
+            byte[] firstPixels = first.GetRawData();
             Mat next = Tool.GetMat(0);
             Assert.Equal(64, first.Width);
             Assert.Equal(48, first.Height);
-            Assert.NotSame(first, next);
+            Assert.NotEqual(firstPixels, next.GetRawData());
+            Assert.Equal(firstPixels, first.GetRawData());
 
             Assert.True(Tool.SetGrabbing(0, false));
             Assert.Null(Tool.GetMat(0));
