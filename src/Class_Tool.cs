@@ -771,8 +771,8 @@ namespace CM_HIKVision
                 // m_hCamera maps the parameter entry to the camera slot, and that slot index is
                 // used for all the device calls below.
                 int index = Class_Par.m_ListPar[CCDIndex].m_hCamera;
-                // Grabbing is stopped before trigger settings change, and restarted on every path,
-                // so a rejected setting leaves the camera grabbing.
+                // Grabbing is stopped before trigger settings change, and restarted whether the
+                // camera accepts them or rejects one.
                 SetGrabbing(index, false);
                 if (!OpenOrClose)
                 {
