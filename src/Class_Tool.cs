@@ -311,7 +311,7 @@ namespace CM_HIKVision
             // 1280 x 1024 frame gives 1280 bytes per row and 1,310,720 bytes in all. The pixels are
             // copied out of the driver's buffer, which the next frame reuses, and each callback
             // replaces the previous mat of this camera.
-            listCamera[Index].mat = new Image<Gray, byte>((int)pFrameInfo.nWidth, (int)pFrameInfo.nHeight, (int)pFrameInfo.nWidth, (IntPtr)pData).Mat.Clone();
+            listCamera[Index].mat = new Image<Gray, byte>((int)pFrameInfo.nWidth, (int)pFrameInfo.nHeight, (int)pFrameInfo.nWidth, pData).Mat.Clone();
             //如果需要采集处理图片
             if (Class_Par.m_ListPar[Index].mV_CAM_TRIGGER_MODE == MyCamera.MV_CAM_TRIGGER_MODE.MV_TRIGGER_MODE_ON)
             {
@@ -776,7 +776,7 @@ namespace CM_HIKVision
                 SetGrabbing(index, false);
                 if (!OpenOrClose)
                 {
-                    if (!Instance.SetTiggerMode((int)index, MyCamera.MV_CAM_TRIGGER_MODE.MV_TRIGGER_MODE_OFF))
+                    if (!Instance.SetTiggerMode(index, MyCamera.MV_CAM_TRIGGER_MODE.MV_TRIGGER_MODE_OFF))
                     { SetGrabbing(index, true); return false; }
                     // The cached mode is updated only after the camera accepts it, because
                     // ImageCallBack and GetMat branch on this cached value.
@@ -784,15 +784,15 @@ namespace CM_HIKVision
                 }
                 else
                 {
-                    if (!Instance.SetTiggerMode((int)index, MyCamera.MV_CAM_TRIGGER_MODE.MV_TRIGGER_MODE_ON))
+                    if (!Instance.SetTiggerMode(index, MyCamera.MV_CAM_TRIGGER_MODE.MV_TRIGGER_MODE_ON))
                     { SetGrabbing(index, true); return false; }
                     //触发开关 默认为上升沿触发  0为上升沿 1为下降沿 其他的都为无效值
                     uint TriggerActivation = (uint)(HighLevelOrLowLevel == true ? MyCamera.MV_CAM_TRIGGER_ACTIVATION.MV_TRIGGER_ACTIVATION_RISING_EDGE : MyCamera.MV_CAM_TRIGGER_ACTIVATION.MV_TRIGGER_ACTIVATION_FALLING_EDGE);
-                    if (!Instance.SetTriggerActivation((int)index, TriggerActivation))
+                    if (!Instance.SetTriggerActivation(index, TriggerActivation))
                     { SetGrabbing(index, true); return false; }
                     Class_Par.m_ListPar[index].mV_CAM_TRIGGER_MODE = MyCamera.MV_CAM_TRIGGER_MODE.MV_TRIGGER_MODE_ON;
                 }
-                if (!Instance.SetAcquisitionMode((int)index))
+                if (!Instance.SetAcquisitionMode(index))
                 { SetGrabbing(index, true); return false; }
                 // The mode is stored on the parameter entry CCDIndex and saved, so the next
                 // InitCCD opens with these settings.
