@@ -175,7 +175,7 @@ namespace CM_HIKVision
             }
         }
 
-        private bool OpenCCD(int CCDIndex, MyCamera.MV_CC_DEVICE_INFO deveice)
+        private bool OpenCCD(int CCDIndex, MyCamera.MV_CC_DEVICE_INFO device)
         {
             try
             {
@@ -191,10 +191,10 @@ namespace CM_HIKVision
                     // native SDK holds it for callbacks.
                     listCamera[CCDIndex].cbImage = new MyCamera.cbOutputExdelegate(ImageCallBack);
                     listCamera[CCDIndex].GetMatManualResetEvent = new ManualResetEvent(false);
-                    listCamera[CCDIndex].DeviceInfo = deveice;
+                    listCamera[CCDIndex].DeviceInfo = device;
                     Class_Par.m_ListPar[CCDIndex].m_Using = true;
                     Class_Note.Instance.ShowNote("初始化相机");
-                    int nRet = listCamera[CCDIndex].Camera.MV_CC_CreateDevice_NET(ref deveice);
+                    int nRet = listCamera[CCDIndex].Camera.MV_CC_CreateDevice_NET(ref device);
                     if (MyCamera.MV_OK != nRet)
                     {
                         m_ErrMessage = "初始化相机异常---Create!" + nRet.ToString();
@@ -276,7 +276,6 @@ namespace CM_HIKVision
 
 
 
-                    MyCamera.MV_GIGE_DEVICE_INFO device = (MyCamera.MV_GIGE_DEVICE_INFO)MyCamera.ByteToStruct(deveice.SpecialInfo.stGigEInfo, typeof(MyCamera.MV_GIGE_DEVICE_INFO));
                     // The acquisition mode result is ignored here, and grabbing starts either way.
                     SetAcquisitionMode(CCDIndex);
 
