@@ -85,13 +85,13 @@ namespace CM_HIKVision
 
             // Fixed at six and indexed straight into m_ListPar, so the list must keep at least six
             // entries or this loop throws.
-            int m_CCDCount = 6;
+            int SlotCount = 6;
 
 
-            bool Other2 = true;
+            bool NoSlotOpen = true;
             m_UsingCheckchSerialNumber = (XProfIniFile_CameraPara.Instance.ReadInt(CCDName, "m_UsingCheckchSerialNumber", 1)) == 0 ? true : false;
 
-            for (int i = 0; i < m_CCDCount; i++)
+            for (int i = 0; i < SlotCount; i++)
             {
                 m_ListPar[i].m_CCDMode = XProfIniFile_CameraPara.Instance.ReadInt(CCDName + i.ToString(), "m_CCDMode", 0);
 
@@ -112,7 +112,7 @@ namespace CM_HIKVision
 
                 if (m_ListPar[i].m_Open == true)
                 {
-                    Other2 = false;
+                    NoSlotOpen = false;
                 }
             }
             for (int i = 0; i < m_ListPar.Count; i++)
@@ -128,9 +128,9 @@ namespace CM_HIKVision
 
             // When no slot is enabled, for example on first run with no profile, all six are
             // enabled and mapped in order, giving slot i mode i.
-            if (Other2)
+            if (NoSlotOpen)
             {
-                for (int i = 0; i < m_CCDCount; i++)
+                for (int i = 0; i < SlotCount; i++)
                 {
                     m_ListPar[i].m_Open = true;
                     m_ListPar[i].m_CCDMode = i;
